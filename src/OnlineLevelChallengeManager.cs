@@ -443,6 +443,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         }
 
         JSONNode levelRecord = preLevelData;
+        currentLvGlobalID = preLvGlobalID;
 
         DoLoadFromJSON(levelRecord, null, null);
 
@@ -575,6 +576,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         tapCount = 0;
 
         isOverLimitNotificationShowing = false;
+        hasStart = false;
     }
 
     #region Load And Save

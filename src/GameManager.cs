@@ -1,0 +1,5 @@
+public static class GameManager
+{
+    //This build is the Lite version.
+    public static Version version = Version.LITE;
+}

@@ -1,0 +1,5 @@
+public enum RESULT
+{
+    SUCCESS,
+    FAIL
+}

@@ -1,0 +1,5 @@
+public enum Version
+{
+    LITE = 0,
+    FULL
+}
