@@ -418,7 +418,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
 
         if (string.IsNullOrEmpty(lvRate1) == false)
         {
-            currentLvRatting = float.Parse(lvRate1);
+            currentLvRatting = float.Parse(lvRate1, CultureInfo.InvariantCulture);
         }
 
         currentLvRattingCount = levelRecord[LEVEL_RATE_COUNT].AsInt;
@@ -429,6 +429,11 @@ public class OnlineLevelChallengeManager : MonoBehaviour
 
     public static void LoadPreviousLevel()
     {
+        if (preLevelData == null || preLevelData.Count == 0)
+        {
+            return;
+        }
+
         goNextLevel = false;
         isPlayingPreLevel = true;
 
@@ -436,11 +441,6 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         currentLvName = string.Empty;
         minimumTaps = 0;
         currentLvRatting = 0;
-
-        if (preLevelData == null || preLevelData.Count == 0)
-        {
-            return;
-        }
 
         JSONNode levelRecord = preLevelData;
         currentLvGlobalID = preLvGlobalID;
@@ -463,7 +463,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
 
         if (string.IsNullOrEmpty(lvRate1) == false)
         {
-            currentLvRatting = float.Parse(lvRate1);
+            currentLvRatting = float.Parse(lvRate1, CultureInfo.InvariantCulture);
         }
 
         //start challenge
@@ -558,6 +558,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         tapCount = 0;
 
         goNextLevel = true;
+        isSubmittingRatting = false;
         isPlayingPreLevel = false;
         canSearchLevelOnline = true;
       
@@ -695,7 +696,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         Vector3 startScale = Vector3.one;
 
         //wind
-        float newWindForce = float.Parse((string)levelData[WIND_FORCE]);
+        float newWindForce = float.Parse((string)levelData[WIND_FORCE], CultureInfo.InvariantCulture);
         instance.StartCoroutine(UIWindSettingOnlineMode.SetWindForceStatic(newWindForce));
         currentLvWindForce = newWindForce;
 

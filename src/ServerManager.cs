@@ -68,5 +68,7 @@ public class ServerManager : MonoBehaviour
         {
             onSuccess(JSON.Parse(www.text));
         }
+
+        www.Dispose();
     }
 }

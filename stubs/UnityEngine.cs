@@ -246,7 +246,7 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && mouseButtonUp;
     }
 
-    public class WWW
+    public class WWW : IDisposable
     {
         private static readonly HttpClient client = new HttpClient();
         private static readonly List<Task> loading = new List<Task>();
@@ -279,6 +279,8 @@ namespace UnityEngine
                 error = e.Message;
             }
         }
+
+        public void Dispose() { task.Dispose(); }
 
         internal static void WaitAll()
         {

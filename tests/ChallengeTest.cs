@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,6 +16,7 @@ public abstract class ChallengeTest : IDisposable
     private readonly string data = Directory.CreateTempSubdirectory().FullName;
     private readonly TextWriter output = Console.Out;
     private readonly TextWriter errors = Console.Error;
+    private readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     protected ChallengeTest()
     {
@@ -45,5 +47,6 @@ public abstract class ChallengeTest : IDisposable
         Console.SetOut(output);
         Console.SetError(errors);
         Directory.Delete(data, true);
+        CultureInfo.CurrentCulture = culture;
     }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -29,6 +30,15 @@ public class LevelTests : ChallengeTest
         Assert.Equal(new Vector3(-300, -100, 0), scene.placeholder.transform.localPosition);
         Assert.Equal(new[] { "Circle", "Square" }, selectedShapes.Select(s => s.shapeGO.name));
         Assert.False(scene.target.transform.GetChild(2).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DecimalsReadTheSameOnADeviceThatWritesCommas()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        Start();
+        Assert.Equal(0.5f, currentLvWindForce);
+        Assert.Equal(4.5f, currentLvRatting);
     }
 
     [Fact]

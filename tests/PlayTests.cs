@@ -176,6 +176,9 @@ public class PlayTests : ChallengeTest
     {
         Start();
         Do("tap");
+        scene.Input("goal");
+        Host.Run(1);
+        scene.Input("rate 4");
         SceneManager.LoadScene("MainMenu");
         Assert.Empty(levelDataDict);
         Assert.Equal(0, currentLvGlobalID);
@@ -186,5 +189,7 @@ public class PlayTests : ChallengeTest
         Assert.Equal(11, currentLvGlobalID);
         Assert.Equal(4, levelDataDict.Count);
         Assert.DoesNotContain(server.requests, r => r.Contains("player_id=0"));
+        Do("goal", "rate 3");
+        Assert.Equal(12, currentLvGlobalID);
     }
 }
