@@ -147,8 +147,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         }
         private set
         {
-            int val = value;
-            PlayerPrefs.SetInt(PREFS_CURRENT_LV_ID, val);
+            PlayerPrefs.SetInt(PREFS_CURRENT_LV_ID, value);
         }
     }
 
@@ -507,7 +506,6 @@ public class OnlineLevelChallengeManager : MonoBehaviour
     public static void PrepareToStartChallenge(bool doNotify = true)
     {
         tapCount = 0;
-        var currentLvNameRef = currentLvName;
 
         StartChallenge();
     }
