@@ -829,7 +829,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         return result;
     }
 
-    private static void ExitPlayingCoroutine()
+    private static void ExitPlaying()
     {
         shapeshifterPlaceHolder.QuitGameplayMode();
     }
@@ -899,7 +899,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
     {
         yield return new WaitForSeconds(wait);
 
-        ExitPlayingCoroutine();
+        ExitPlaying();
         isPLaying = false;
 
         if (isPlayingPreLevel == true)
@@ -965,7 +965,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
     {
         if (isPLaying == true)
         {
-            ExitPlayingCoroutine();
+            ExitPlaying();
         }
 
         PrepareToStartChallenge(false);
@@ -975,7 +975,7 @@ public class OnlineLevelChallengeManager : MonoBehaviour
     {
         if (isPLaying == true)
         {
-            ExitPlayingCoroutine();
+            ExitPlaying();
         }
     }
 
