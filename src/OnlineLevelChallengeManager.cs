@@ -190,8 +190,8 @@ public class OnlineLevelChallengeManager : MonoBehaviour
 
     private static int levelGlobalID;
 
-    private static DateTime levelCreateData;
-    private static DateTime levelUpdateData;
+    private static DateTime levelCreateDate;
+    private static DateTime levelUpdateDate;
 
     #region Public Members
 
@@ -664,11 +664,11 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         {
             createDateStr = StringHelper.CleanString(createDateStr);
             
-            levelCreateData = DateTime.ParseExact(createDateStr, dateTimeFormatter, CultureInfo.InvariantCulture);
+            levelCreateDate = DateTime.ParseExact(createDateStr, dateTimeFormatter, CultureInfo.InvariantCulture);
         }
         else
         {
-            levelCreateData = DateTime.MinValue;
+            levelCreateDate = DateTime.MinValue;
         }
         
         string updateDateStr = (string)levelData[LEVEL_UPDATE_DATE];
@@ -677,11 +677,11 @@ public class OnlineLevelChallengeManager : MonoBehaviour
         {
             updateDateStr = StringHelper.CleanString(updateDateStr);
             
-            levelUpdateData = DateTime.ParseExact(updateDateStr, dateTimeFormatter, CultureInfo.InvariantCulture);
+            levelUpdateDate = DateTime.ParseExact(updateDateStr, dateTimeFormatter, CultureInfo.InvariantCulture);
         }
         else
         {
-            levelUpdateData = DateTime.MinValue;
+            levelUpdateDate = DateTime.MinValue;
         }
 
         //startPos
